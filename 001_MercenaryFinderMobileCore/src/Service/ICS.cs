@@ -1,0 +1,14 @@
+/*
+ * Key-value store contract; MainViewModel treats a null or empty result as missing and fetches it
+ * again.
+ */
+using System.Security.Cryptography;
+
+namespace MercenaryFinderMobile.Core.Service
+{
+    public interface ICS
+    {
+        void SetValue(string key, string value);
+        string GetValue(string key);
+    }
+}
