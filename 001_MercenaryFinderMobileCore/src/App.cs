@@ -21,6 +21,8 @@ namespace MercenaryFinderMobile.Core
                 .RegisterAsLazySingleton();
 
             Mvx.IoCProvider.RegisterSingleton<IUserDialogs>(() => UserDialogs.Instance);
+
+            RegisterAppStart<ViewModels.StartViewModel>();
         }
     }
 }

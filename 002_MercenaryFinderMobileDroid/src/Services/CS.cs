@@ -1,0 +1,13 @@
+/*
+ * Keeps the crypto store's values in the app's settings store.
+ */
+using Plugin.Settings;
+
+namespace MercenaryFinderMobile.Droid.Services;
+
+public class CS : Core.Service.ICS
+{
+    public void SetValue(string key, string value) => CrossSettings.Current.AddOrUpdateValue(key, value);
+
+    public string GetValue(string key) => CrossSettings.Current.GetValueOrDefault(key, string.Empty);
+}
