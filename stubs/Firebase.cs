@@ -17,16 +17,16 @@ namespace Firebase
     {
         static JObject _memory = new JObject();
 
-        static string Path => Environment.GetEnvironmentVariable("FIREBASE_DATA");
+        public static string Path => Environment.GetEnvironmentVariable("FIREBASE_DATA");
 
-        public static JObject Read() => string.IsNullOrEmpty(Path) ? _memory : JObject.Parse(File.ReadAllText(Path));
+        public static JObject Read(string path) => string.IsNullOrEmpty(path) ? _memory : JObject.Parse(File.ReadAllText(path));
 
-        public static void Write(JObject data)
+        public static void Write(string path, JObject data)
         {
-            if (string.IsNullOrEmpty(Path))
+            if (string.IsNullOrEmpty(path))
                 _memory = data;
             else
-                File.WriteAllText(Path, data.ToString());
+                Android.Device.WriteFile(path, data.ToString());
         }
     }
 }
@@ -79,7 +79,7 @@ namespace Firebase.Auth
         /// <summary>Two accounts under one email collide; no account with that email and password is refused.</summary>
         public async Task<IAuthResult> SignInWithEmailAndPasswordAsync(string email, string password)
         {
-            var accounts = (Backend.Read()["accounts"] ?? new JArray()).Where(a => (string)a["email"] == email).ToList();
+            var accounts = (Backend.Read(Backend.Path)["accounts"] ?? new JArray()).Where(a => (string)a["email"] == email).ToList();
             if (accounts.Count > 1)
                 throw new FirebaseAuthUserCollisionException("Another account already uses this email.");
             var account = accounts.FirstOrDefault(a => (string)a["password"] == password)
@@ -139,25 +139,26 @@ namespace Firebase.Database.Query
         /// <summary>The value at this path; a missing one gives the type's default.</summary>
         public async Task<T> OnceSingleAsync<T>()
         {
-            var data = await Authorized();
+            var data = await Authorized(Backend.Path);
             var value = _path.Aggregate(data["database"], (node, name) => node?[name]);
             return value == null || value.Type == JTokenType.Null ? default : value.ToObject<T>();
         }
 
         public async Task PutAsync<T>(T obj)
         {
-            var data = await Authorized();
+            var path = Backend.Path;
+            var data = await Authorized(path);
             var node = (JObject)(data["database"] ??= new JObject());
             foreach (var name in _path.Take(_path.Length - 1))
                 node = (JObject)(node[name] ??= new JObject());
             node[_path.Last()] = JToken.FromObject(obj);
-            Backend.Write(data);
+            Backend.Write(path, data);
         }
 
-        async Task<JObject> Authorized()
+        async Task<JObject> Authorized(string path)
         {
             var token = _client.Options.AuthTokenAsyncFactory == null ? null : await _client.Options.AuthTokenAsyncFactory();
-            var data = Backend.Read();
+            var data = Backend.Read(path);
             if (token == null || token != (string)data["secret"])
                 throw new FirebaseException("401 Unauthorized: the token is not the database secret");
             return data;

@@ -4,6 +4,7 @@
  */
 using System;
 using System.IO;
+using Android;
 using Newtonsoft.Json.Linq;
 using Plugin.Settings.Abstractions;
 
@@ -40,13 +41,13 @@ namespace Plugin.Settings
 
         static string Path => Environment.GetEnvironmentVariable("SETTINGS_FILE");
 
-        JObject Read() => string.IsNullOrEmpty(Path) ? _memory : File.Exists(Path) ? JObject.Parse(File.ReadAllText(Path)) : new JObject();
+        JObject Read(string path) => string.IsNullOrEmpty(path) ? _memory : File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
 
         T Get<T>(string key, T defaultValue)
         {
             lock (_memory)
             {
-                var value = Read()[key];
+                var value = Read(Path)[key];
                 return value == null ? defaultValue : value.ToObject<T>();
             }
         }
@@ -56,13 +57,14 @@ namespace Plugin.Settings
         {
             lock (_memory)
             {
-                var values = Read();
+                var path = Path;
+                var values = Read(path);
                 if (value == null)
                     values.Remove(key);
                 else
                     values[key] = JToken.FromObject(value);
-                if (!string.IsNullOrEmpty(Path))
-                    File.WriteAllText(Path, values.ToString());
+                if (!string.IsNullOrEmpty(path))
+                    Device.WriteFile(path, values.ToString());
             }
             return true;
         }

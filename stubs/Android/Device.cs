@@ -32,6 +32,13 @@ namespace Android
             Console.WriteLine(line);
         }
 
+        /// <summary>Replaces the file whole, so a process that ends meanwhile leaves the old or the new text.</summary>
+        public static void WriteFile(string path, string text)
+        {
+            File.WriteAllText(path + ".new", text);
+            File.Move(path + ".new", path, true);
+        }
+
         public static (int Width, int Height) Screen
         {
             get
