@@ -40,13 +40,6 @@ namespace Firebase.Auth
         }
     }
 
-    public class FirebaseAuthInvalidCredentialsException : FirebaseAuthException
-    {
-        public FirebaseAuthInvalidCredentialsException(string message) : base(message)
-        {
-        }
-    }
-
     public class FirebaseAuthUserCollisionException : FirebaseAuthException
     {
         public FirebaseAuthUserCollisionException(string message) : base(message)
@@ -83,7 +76,7 @@ namespace Firebase.Auth
             if (accounts.Count > 1)
                 throw new FirebaseAuthUserCollisionException("Another account already uses this email.");
             var account = accounts.FirstOrDefault(a => (string)a["password"] == password)
-                ?? throw new FirebaseAuthInvalidCredentialsException("The email or the password is wrong.");
+                ?? throw new FirebaseAuthException("The email or the password is wrong.");
             CurrentUser = new FirebaseUser { Uid = (string)account["uid"], IsEmailVerified = (bool?)account["verified"] == true };
             return new AuthResult { User = CurrentUser };
         }

@@ -142,7 +142,7 @@ namespace Android.Content
 
         public virtual void StartActivity(Intent intent) => Device.Print($"intent: {intent}");
 
-        public ComponentName StartService(Intent intent)
+        public void StartService(Intent intent)
         {
             App.Service service;
             lock (Device.RunningServices)
@@ -152,10 +152,9 @@ namespace Android.Content
             }
             Device.Print($"service started: {intent.Component.Name}");
             service.OnStartCommand(intent, App.StartCommandFlags.None, 1);
-            return new ComponentName();
         }
 
-        public ComponentName StartForegroundService(Intent intent) => StartService(intent);
+        public void StartForegroundService(Intent intent) => StartService(intent);
 
         public bool StopService(Intent intent)
         {
@@ -167,10 +166,6 @@ namespace Android.Content
             service.OnDestroy();
             return true;
         }
-    }
-
-    public class ComponentName
-    {
     }
 
     public class Intent : Java.Lang.Object, IParcelable

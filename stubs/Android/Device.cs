@@ -77,17 +77,15 @@ namespace Android
 
         /// <summary>A constant of the app's Resource class, e.g. ("color", "red_danger"); 0 when none.</summary>
         public static int ResourceId(string type, string name) =>
-            (int?)AppAssembly?.GetTypes().FirstOrDefault(t => t.FullName.EndsWith("Resource+" + char.ToUpper(type[0]) + type.Substring(1)))
-                ?.GetField(name)?.GetRawConstantValue() ?? 0;
+            (int?)ResourceClass(type)?.GetField(name)?.GetRawConstantValue() ?? 0;
 
-        public static string ResourceName(string type, int id) =>
-            AppAssembly.GetTypes().First(t => t.FullName.EndsWith("Resource+" + char.ToUpper(type[0]) + type.Substring(1)))
-                .GetFields().First(f => (int)f.GetRawConstantValue() == id).Name;
+        static Type ResourceClass(string type) =>
+            AppAssembly?.GetTypes().FirstOrDefault(t => t.FullName.EndsWith("Resource+" + char.ToUpper(type[0]) + type.Substring(1)));
 
         /// <summary>The text of a value resource from the app's Resources/values files.</summary>
         public static string ResourceValue(string type, int id)
         {
-            var name = ResourceName(type, id);
+            var name = ResourceClass(type).GetFields().First(f => (int)f.GetRawConstantValue() == id).Name;
             return Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "values"), "*.xml")
                 .SelectMany(file => XDocument.Load(file).Root.Elements(type))
                 .First(e => (string)e.Attribute("name") == name).Value;
