@@ -120,11 +120,15 @@ public class AppJobsTests : AppTest
         Assert.Null(Navigation.Top);
     }
 
+    /// <summary>The properties that the main screen has announced as changed since it opened.</summary>
+    readonly List<string> _changed = new();
+
     async Task<MainViewModel> OpenMain()
     {
         SettingsService.UserSession = "u1";
         await Navigation.Navigate<MainViewModel>();
         WaitFor(() => Printed.Contains("loading closed: Loading..."));
+        Navigation.Top.PropertyChanged += (s, e) => _changed.Add(e.PropertyName);
         return (MainViewModel)Navigation.Top;
     }
 
@@ -173,14 +177,12 @@ public class AppJobsTests : AppTest
     public async Task FrequencyScreen_MarksTheSavedValueAndMainFollowsThePick()
     {
         var main = await OpenMain();
-        var changed = new List<string>();
-        main.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
         await main.FrequencyCommand.ExecuteAsync();
         var screen = (FrequencyViewModel)Navigation.Top;
         Assert.Contains(screen.FrequencyItems, x => x.IsSelected && x.Value == 500);
         screen.SelectedFrequency = screen.FrequencyItems[5];
         Assert.Equal((1000, "1 s"), (SettingsService.Frequency, main.FrequencyText));
-        Assert.Contains("FrequencyText", changed);
+        Assert.Contains("FrequencyText", _changed);
         await screen.CloseCommand.ExecuteAsync();
         Assert.Same(main, Navigation.Top);
     }
@@ -189,14 +191,12 @@ public class AppJobsTests : AppTest
     public async Task ResolutionScreen_MarksTheSavedValueAndMainFollowsThePick()
     {
         var main = await OpenMain();
-        var changed = new List<string>();
-        main.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
         await main.ResolutionCommand.ExecuteAsync();
         var screen = (ResolutionViewModel)Navigation.Top;
         Assert.Contains(screen.ResolutionItems, x => x.IsSelected && x.Name == "1080x2340");
         screen.SelectedResolution = screen.ResolutionItems[0];
         Assert.Equal((ResolutionType.r720x1280, "720x1280"), (SettingsService.ResolutionType, main.ResolutionText));
-        Assert.Contains("ResolutionText", changed);
+        Assert.Contains("ResolutionText", _changed);
     }
 
     [Fact]
@@ -211,14 +211,14 @@ public class AppJobsTests : AppTest
         main.StartCommand.Execute();
         Assert.Equal("toast: For the detector to work, turn on vibration or sound.", Printed.Last());
 
-        var changed = new List<string>();
-        main.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
         main.IsSoundEnabled = true;
+        _changed.Clear();
         main.StartCommand.Execute();
         Assert.Equal("STOP", main.ButtonText);
-        WaitFor(() => SettingsService.Tokens < 900);
+        Assert.Contains("ButtonText", _changed);
+        _changed.Clear();
+        WaitFor(() => _changed.Contains("Tokens"));
         Assert.StartsWith($"{SettingsService.Tokens} [Time to left: 00:02:5", main.Tokens);
-        Assert.Contains("Tokens", changed);
         main.StartCommand.Execute();
         Assert.Equal("START", main.ButtonText);
         WaitFor(() => (int)Backend("database.users.u1.tokens") == SettingsService.Tokens);
