@@ -30,7 +30,7 @@ while ((line = Console.ReadLine()) != null)
         switch (words[0])
         {
             case "show":
-                Console.WriteLine($"screen: {screen?.GetType().Name.Replace("ViewModel", "") ?? "(none)"}");
+                Console.WriteLine(MvxNavigationService.ScreenLine(screen));
                 foreach (var bound in screen?.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly) ?? new PropertyInfo[0])
                 {
                     if (!bound.CanRead || typeof(Delegate).IsAssignableFrom(bound.PropertyType))

@@ -302,13 +302,6 @@ namespace Android.App
         {
         }
 
-        public void StopSelf()
-        {
-            lock (Device.RunningServices)
-                if (!Device.RunningServices.Remove(GetType()))
-                    return;
-            Device.Print($"service stopped: {GetType().Name}");
-            OnDestroy();
-        }
+        public void StopSelf() => StopService(new Intent(this, GetType()));
     }
 }

@@ -68,7 +68,10 @@ namespace MvvmCross.Navigation
             return Task.FromResult(removed);
         }
 
-        static void Print(IMvxViewModel screen) =>
-            Android.Device.Print($"screen: {screen?.GetType().Name.Replace("ViewModel", "") ?? "(none)"}");
+        /// <summary>"screen: Main" for MainViewModel, "screen: (none)" when no screen is left.</summary>
+        public static string ScreenLine(IMvxViewModel screen) =>
+            $"screen: {screen?.GetType().Name.Replace("ViewModel", "") ?? "(none)"}";
+
+        static void Print(IMvxViewModel screen) => Android.Device.Print(ScreenLine(screen));
     }
 }
