@@ -302,6 +302,13 @@ namespace Android.App
         {
         }
 
-        public void StopSelf() => StopService(new Intent(this, GetType()));
+        /// <summary>Stops this instance only; one already stopped leaves a newer start of its class running.</summary>
+        public void StopSelf()
+        {
+            lock (Device.RunningServices)
+                if (Device.RunningServices.GetValueOrDefault(GetType()) != this)
+                    return;
+            StopService(new Intent(this, GetType()));
+        }
     }
 }
