@@ -185,6 +185,8 @@ public class AppJobsTests : AppTest
         Assert.Contains("FrequencyText", _changed);
         await screen.CloseCommand.ExecuteAsync();
         Assert.Same(main, Navigation.Top);
+        await main.FrequencyCommand.ExecuteAsync();
+        Assert.Equal(new[] { 1000 }, ((FrequencyViewModel)Navigation.Top).FrequencyItems.Where(x => x.IsSelected).Select(x => x.Value));
     }
 
     [Fact]
@@ -197,6 +199,8 @@ public class AppJobsTests : AppTest
         screen.SelectedResolution = screen.ResolutionItems[0];
         Assert.Equal((ResolutionType.r720x1280, "720x1280"), (SettingsService.ResolutionType, main.ResolutionText));
         Assert.Contains("ResolutionText", _changed);
+        await main.ResolutionCommand.ExecuteAsync();
+        Assert.Equal(new[] { "720x1280" }, ((ResolutionViewModel)Navigation.Top).ResolutionItems.Where(x => x.IsSelected).Select(x => x.Name));
     }
 
     [Fact]

@@ -75,8 +75,6 @@ namespace Android.Views
 {
     public enum DisplayFlags
     {
-        SupportsProtectedBuffers = 1,
-        Secure = 2
     }
 
     public class Surface
@@ -87,6 +85,11 @@ namespace Android.Views
 
 namespace Android.Hardware.Display
 {
+    public enum VirtualDisplayFlags
+    {
+        AutoMirror = 16
+    }
+
     public class VirtualDisplay : Java.Lang.Object
     {
         internal Action Mirror { get; set; }

@@ -25,8 +25,9 @@ namespace MercenaryFinderMobile.Core.ViewModels
         {
             base.ViewCreated();
             var list = Constants.FrequencyItems;
-            // Marks the item in Constants.FrequencyItems itself, not a copy, so the flag stays on
-            // that shared instance; the stored value must be one of the list's values.
+            // Marks the item in Constants.FrequencyItems itself, not a copy, so the earlier mark on
+            // that shared instance is cleared first; the stored value must be one of the list's values.
+            list.ForEach(x => x.IsSelected = false);
             list.FirstOrDefault(x => x.Value == SettingsService.Frequency).IsSelected = true;
             FrequencyItems = new MvxObservableCollection<RadioModel>(list);
         }

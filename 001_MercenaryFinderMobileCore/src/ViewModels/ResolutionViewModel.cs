@@ -24,8 +24,9 @@ namespace MercenaryFinderMobile.Core.ViewModels
         {
             base.ViewCreated();
             var list = Constants.ResolutionItems;
-            // Sets the flag on the shared Constants.ResolutionItems instance; every ResolutionType
-            // member has a list entry.
+            // Sets the flag on the shared Constants.ResolutionItems instance, clearing the earlier
+            // mark first; every ResolutionType member has a list entry.
+            list.ForEach(x => x.IsSelected = false);
             list.FirstOrDefault(x => x.Value == (int)SettingsService.ResolutionType).IsSelected = true;
             ResolutionItems = new MvxObservableCollection<RadioModel>(list);
         }

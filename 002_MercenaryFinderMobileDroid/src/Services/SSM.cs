@@ -47,7 +47,7 @@ public class SSM
         _virtualDisplay = _mediaProjection.CreateVirtualDisplay(
             "ScreenCapture",
             _width, _height, _density,
-            DisplayFlags.SupportsProtectedBuffers | DisplayFlags.Secure,
+            (DisplayFlags)VirtualDisplayFlags.AutoMirror,
             _imageReader.Surface, null, null
         );
     }
