@@ -69,10 +69,10 @@ public class AppJobsTests : AppTest
     [Fact]
     public void Setup_RegistersTheDroidServicesAndTheStartScreen()
     {
-        Assert.IsType<PS>(Mvx.IoCProvider.Resolve<IPS>());
-        Assert.IsType<HS>(Mvx.IoCProvider.Resolve<IHS>());
-        Assert.IsType<CS>(Mvx.IoCProvider.Resolve<ICS>());
-        Assert.IsType<FS>(Mvx.IoCProvider.Resolve<IFS>());
+        Assert.IsType<PopupService>(Mvx.IoCProvider.Resolve<IPopupService>());
+        Assert.IsType<HelperService>(Mvx.IoCProvider.Resolve<IHelperService>());
+        Assert.IsType<CryptoService>(Mvx.IoCProvider.Resolve<ICryptoService>());
+        Assert.IsType<FirebaseService>(Mvx.IoCProvider.Resolve<IFirebaseService>());
         Assert.Same(UserDialogs.Instance, Mvx.IoCProvider.Resolve<IUserDialogs>());
         Assert.IsType<MvxAppStart<StartViewModel>>(Mvx.IoCProvider.Resolve<IMvxAppStart>());
     }
@@ -137,7 +137,7 @@ public class AppJobsTests : AppTest
     {
         Environment.SetEnvironmentVariable("DEVICE_SCREEN", "720x1600");
         var main = await OpenMain();
-        var crypto = Mvx.IoCProvider.Resolve<ICS>();
+        var crypto = Mvx.IoCProvider.Resolve<ICryptoService>();
         WaitFor(() => crypto.GetValue("x") == "x1");
         Assert.Equal(("k1", "i1"), (crypto.GetValue("k"), crypto.GetValue("i")));
         Assert.Equal(("900 [Time to left: 00:03:00]", "720x1600", "Your resolution is: 720x1600", "500 ms", "START"),
@@ -237,7 +237,7 @@ public class AppJobsTests : AppTest
     [Fact]
     public async Task Firebase_MapsTheSignInOutcomesAndKeepsTheBalance()
     {
-        var firebase = Mvx.IoCProvider.Resolve<IFS>();
+        var firebase = Mvx.IoCProvider.Resolve<IFirebaseService>();
         Assert.Equal(FirebaseResponse.Collision, await firebase.Login("c@x.io", "pw"));
         Assert.Equal(FirebaseResponse.OtherError, await firebase.Login("a@x.io", "bad"));
         Assert.Equal(FirebaseResponse.NoVerified, await firebase.Login("b@x.io", "pw"));

@@ -27,7 +27,7 @@ namespace MercenaryFinderMobile.Tests;
 
 public class DroidTests : AppTest
 {
-    readonly PS _popups = new PS();
+    readonly PopupService _popups = new PopupService();
 
     [Fact]
     public void Popup_HasOneOrTwoColouredButtons()
@@ -73,25 +73,25 @@ public class DroidTests : AppTest
     }
 
     [Fact]
-    public void Ssm_CapturesPaddedFramesKeepsTheLastAndStops()
+    public void ScreenshotManager_CapturesPaddedFramesKeepsTheLastAndStops()
     {
         Environment.SetEnvironmentVariable("DEVICE_SCREEN", "100x50");
         Device.Draw(3, 1, unchecked((int)0xFF102030));
         var manager = (MediaProjectionManager)Platform.CurrentActivity.GetSystemService(Context.MediaProjectionService);
-        var ssm = new SSM(manager.GetMediaProjection((int)Result.Ok, new Intent()), 100, 50, 420);
+        var screenshotManager = new ScreenshotManager(manager.GetMediaProjection((int)Result.Ok, new Intent()), 100, 50, 420);
 
-        var first = ssm.CaptureScreen();
+        var first = screenshotManager.CaptureScreen();
         Assert.Equal((112, 50), (first.Width, first.Height));
         Assert.Equal(unchecked((int)0xFF102030), first.GetPixel(3, 1));
-        Assert.Same(first, ssm.CaptureScreen());
+        Assert.Same(first, screenshotManager.CaptureScreen());
 
         Device.Draw(4, 2, -1);
-        var second = ssm.CaptureScreen();
+        var second = screenshotManager.CaptureScreen();
         Assert.Equal(-1, second.GetPixel(4, 2));
         Assert.True(first.IsRecycled);
 
-        ssm.StopProjection();
-        Assert.Throws<InvalidOperationException>(() => ssm.CaptureScreen());
+        screenshotManager.StopProjection();
+        Assert.Throws<InvalidOperationException>(() => screenshotManager.CaptureScreen());
     }
 
     class WindowManager : IWindowManager
@@ -127,9 +127,9 @@ public class DroidTests : AppTest
     }
 
     [Fact]
-    public void Hs_RefusesAPackageCheckWithoutTheRightHashAndReadsOnlyItsOwnService()
+    public void HelperService_RefusesAPackageCheckWithoutTheRightHashAndReadsOnlyItsOwnService()
     {
-        var helper = Mvx.IoCProvider.Resolve<IHS>();
+        var helper = Mvx.IoCProvider.Resolve<IHelperService>();
         Assert.False(helper.VerifyApkIntegrity(null));
         Assert.False(helper.VerifyApkIntegrity(new string('0', 64)));
         Environment.SetEnvironmentVariable("DEVICE_ACCESSIBILITY", "other.app/other.app.MercenaryFinderMovingService");

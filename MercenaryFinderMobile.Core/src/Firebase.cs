@@ -18,7 +18,7 @@ namespace MercenaryFinderMobile.Core
 
 namespace MercenaryFinderMobile.Core.Service
 {
-    public interface IFS
+    public interface IFirebaseService
     {
         bool IsLoggedIn { get; }
         string UserId { get; }

@@ -14,9 +14,9 @@ public class Setup : MvxAndroidSetup<App>
     protected override void InitializeFirstChance(IMvxIoCProvider iocProvider)
     {
         base.InitializeFirstChance(iocProvider);
-        iocProvider.RegisterSingleton<IPS>(new PS());
-        iocProvider.RegisterSingleton<IHS>(new HS());
-        iocProvider.RegisterSingleton<ICS>(new CS());
-        iocProvider.RegisterSingleton<IFS>(new FS());
+        iocProvider.RegisterSingleton<IPopupService>(new PopupService());
+        iocProvider.RegisterSingleton<IHelperService>(new HelperService());
+        iocProvider.RegisterSingleton<ICryptoService>(new CryptoService());
+        iocProvider.RegisterSingleton<IFirebaseService>(new FirebaseService());
     }
 }

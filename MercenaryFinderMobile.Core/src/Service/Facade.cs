@@ -8,7 +8,7 @@ using MercenaryFinderMobile.Core.Model;
 namespace MercenaryFinderMobile.Core.Service
 {
 
-    public interface IHS
+    public interface IHelperService
     {
         string VersionName { get; }
         bool IsConnected { get; }
@@ -28,7 +28,7 @@ namespace MercenaryFinderMobile.Core.Service
         bool VerifyApkIntegrity(string value);
     }
 
-    public interface IPS
+    public interface IPopupService
     {
         void ShowPopup(string title, string content, string firstButtonText, System.Action firstButtonAction, string secondButtonText = null, System.Action secondButtonAction = null, bool isCancelable = true);
         void ShowToast(string message, bool isLongToastLength = false);

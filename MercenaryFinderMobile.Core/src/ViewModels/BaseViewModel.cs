@@ -22,11 +22,11 @@ namespace MercenaryFinderMobile.Core.ViewModels
         /// Resolved in the constructor, so the container setup in App must have run before any view
         /// model is built.
         /// </summary>
-        public readonly IPS popupService;
-        public readonly IHS helperService;
-        public readonly ICS cryptoService;
+        public readonly IPopupService popupService;
+        public readonly IHelperService helperService;
+        public readonly ICryptoService cryptoService;
         public readonly IUserDialogs loaderService;
-        public readonly IFS firebaseService;
+        public readonly IFirebaseService firebaseService;
         public readonly IMvxMessenger mesenger;
         public readonly ILogger logger;
         public string TAG => this.GetType().Name;
@@ -36,11 +36,11 @@ namespace MercenaryFinderMobile.Core.ViewModels
 
         public BaseViewModel(ILoggerFactory logProvider, IMvxNavigationService navigationService) : base(logProvider, navigationService)
         {
-            popupService = Mvx.IoCProvider.Resolve<IPS>();
-            helperService = Mvx.IoCProvider.Resolve<IHS>();
-            cryptoService = Mvx.IoCProvider.Resolve<ICS>();
+            popupService = Mvx.IoCProvider.Resolve<IPopupService>();
+            helperService = Mvx.IoCProvider.Resolve<IHelperService>();
+            cryptoService = Mvx.IoCProvider.Resolve<ICryptoService>();
             loaderService = Mvx.IoCProvider.Resolve<IUserDialogs>();
-            firebaseService = Mvx.IoCProvider.Resolve<IFS>();
+            firebaseService = Mvx.IoCProvider.Resolve<IFirebaseService>();
             mesenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
 
             // The category is the concrete type's name, e.g. "MainViewModel", matching TAG.

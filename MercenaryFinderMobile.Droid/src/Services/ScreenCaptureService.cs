@@ -1,7 +1,8 @@
 /*
- * Captures the screen through SSM while the user has tokens: a frame every SettingsService.Frequency
- * ms, 5 tokens spent per second of run time, each change published as UpdateTokensMessage. It stops
- * at 0 tokens or when stopped, then releases the projection and writes the balance back.
+ * Captures the screen through ScreenshotManager while the user has tokens: a frame every
+ * SettingsService.Frequency ms, 5 tokens spent per second of run time, each change published as
+ * UpdateTokensMessage. It stops at 0 tokens or when stopped, then releases the projection and
+ * writes the balance back.
  */
 using System;
 using System.Threading;
@@ -40,7 +41,7 @@ public class ScreenCaptureService : Service
 
     async Task Run(MediaProjection projection)
     {
-        var firebaseService = Mvx.IoCProvider.Resolve<IFS>();
+        var firebaseService = Mvx.IoCProvider.Resolve<IFirebaseService>();
         if (!await firebaseService.StartBot())
         {
             StopSelf();
@@ -48,13 +49,13 @@ public class ScreenCaptureService : Service
         }
 
         var metrics = Resources.DisplayMetrics;
-        var ssm = new SSM(projection, metrics.WidthPixels, metrics.HeightPixels, (int)metrics.DensityDpi);
+        var screenshotManager = new ScreenshotManager(projection, metrics.WidthPixels, metrics.HeightPixels, (int)metrics.DensityDpi);
         var messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
         var tokensAtStart = SettingsService.Tokens;
         var started = DateTime.UtcNow;
         while (!_stop.IsCancellationRequested && SettingsService.Tokens > 0)
         {
-            ssm.CaptureScreen();
+            screenshotManager.CaptureScreen();
             await Task.WhenAny(Task.Delay(SettingsService.Frequency, _stop.Token));
             var tokens = Math.Max(0, tokensAtStart - TokensPerSecond * (int)(DateTime.UtcNow - started).TotalSeconds);
             if (tokens != SettingsService.Tokens)
@@ -64,7 +65,7 @@ public class ScreenCaptureService : Service
             }
         }
 
-        ssm.StopProjection();
+        screenshotManager.StopProjection();
         await firebaseService.UpdateTokens();
         StopSelf();
     }

@@ -10,7 +10,7 @@ using MercenaryFinderMobile.Core;
 
 namespace MercenaryFinderMobile.Droid.Services;
 
-public class FS : Core.Service.IFS
+public class FirebaseService : Core.Service.IFirebaseService
 {
     readonly FirebaseClient _client = new FirebaseClient(Constants.DATABASE_URL,
         new FirebaseOptions { AuthTokenAsyncFactory = () => Task.FromResult(Constants.SECURITY_TOKEN) });

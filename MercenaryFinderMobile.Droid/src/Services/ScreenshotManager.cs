@@ -16,7 +16,7 @@ using DisplayFlags = Android.Views.DisplayFlags;
 
 namespace MercenaryFinderMobile.Droid.Services;
 
-public class SSM
+public class ScreenshotManager
 {
     private Bitmap _lastValidBitmap;
     private readonly MediaProjection _mediaProjection;
@@ -29,7 +29,7 @@ public class SSM
     private readonly int _width = 1080;
     private readonly int _height = 1920;
 
-    public SSM(MediaProjection mediaProjection, int width, int height, int density)
+    public ScreenshotManager(MediaProjection mediaProjection, int width, int height, int density)
     {
         _mediaProjection = mediaProjection;
         _width = width;

@@ -13,7 +13,7 @@ using Microsoft.Maui.Networking;
 
 namespace MercenaryFinderMobile.Droid.Services;
 
-public class HS : Core.Service.IHS
+public class HelperService : Core.Service.IHelperService
 {
     static readonly string[] SuPaths =
     {

@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 
 namespace MercenaryFinderMobile.Core.Service
 {
-    public interface ICS
+    public interface ICryptoService
     {
         void SetValue(string key, string value);
         string GetValue(string key);

@@ -22,7 +22,7 @@ using IListener = Android.Content.IDialogInterfaceOnShowListener;
 
 namespace MercenaryFinderMobile.Droid.Services;
 
-public class PS : Core.Service.IPS
+public class PopupService : Core.Service.IPopupService
 {
     /// <summary>
     /// Resolved on every read, so it reflects the activity in front at that moment; the methods

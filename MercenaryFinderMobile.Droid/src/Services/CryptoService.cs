@@ -5,7 +5,7 @@ using Plugin.Settings;
 
 namespace MercenaryFinderMobile.Droid.Services;
 
-public class CS : Core.Service.ICS
+public class CryptoService : Core.Service.ICryptoService
 {
     public void SetValue(string key, string value) => CrossSettings.Current.AddOrUpdateValue(key, value);
 
