@@ -113,7 +113,7 @@ namespace MercenaryFinderMobile.Core.ViewModels
             if (parameter != null)
             {
                 Parameter = parameter;
-                SpecificPrepare((TParameter)parameter);
+                SpecificPrepare(parameter);
             }
         }
 

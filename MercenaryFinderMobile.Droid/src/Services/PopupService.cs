@@ -18,7 +18,6 @@ using Google.Android.Material.Dialog;
 using Google.Android.Material.Snackbar;
 using MercenaryFinderMobile.Core.Model;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
-using IListener = Android.Content.IDialogInterfaceOnShowListener;
 
 namespace MercenaryFinderMobile.Droid.Services;
 
@@ -222,7 +221,7 @@ public class PopupService : Core.Service.IPopupService
     /// Colours the dialog's buttons when it appears and, when an EditText is supplied, prepares
     /// that field for typing.
     /// </summary>
-    private class OnShowListener : Java.Lang.Object, IListener
+    private class OnShowListener : Java.Lang.Object, IDialogInterfaceOnShowListener
     {
         private readonly AlertDialog _alertDialog;
         private readonly EditText _editText;
